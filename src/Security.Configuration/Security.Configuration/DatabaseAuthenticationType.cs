@@ -1,0 +1,8 @@
+namespace Security.Configuration
+{
+    public enum DatabaseAuthenticationType
+    {
+        Sql,
+        Windows
+    }
+}

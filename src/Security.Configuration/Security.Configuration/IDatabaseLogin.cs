@@ -1,0 +1,7 @@
+namespace Security.Configuration
+{
+    public interface IDatabaseLogin
+    {
+        void Create();
+    }
+}

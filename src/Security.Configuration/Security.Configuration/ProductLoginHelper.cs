@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+
+namespace Security.Configuration
+{
+    public class ProductLoginHelper
+    {
+        private const char DELIMITER = ',';
+
+        public void CreateProductLoginWithServerRoles(
+            string connectionString,
+            string name,
+            string phrase,
+            string databaseAuthenticationType,
+            string databases,
+            string roles,
+            string serverRoles)
+        {
+            RoleMembership[] roleMemberships = CreateRoleMemberships(databases, roles, serverRoles);
+            ILoginConfiguration loginConfiguration = LoginConfigurationFactory.Create(databaseAuthenticationType, name, phrase, roleMemberships);
+            IProductLogin productLogin = ProductLoginFactory.Create(connectionString, loginConfiguration);
+            productLogin.Create();
+        }
+
+        public void CreateProductLogin(
+            string connectionString,
+            string name,
+            string phrase,
+            string databaseAuthenticationType,
+            string databases,
+            string roles)
+        {
+            CreateProductLoginWithServerRoles(connectionString, name, phrase, databaseAuthenticationType, databases, roles, null);
+        }
+
+        private static RoleMembership[] CreateRoleMemberships(string databasesText, string rolesText, string serverRolesText)
+        {
+            RoleMembership[] databaseRoleMemberships = CreateDatabaseRoleMemberships(databasesText, rolesText);
+            RoleMembership[] serverRoleMemberships = CreateServerRoleMemberships(serverRolesText);
+
+            RoleMembership[] roleMemberships = databaseRoleMemberships.Concat(serverRoleMemberships).ToArray();
+            return roleMemberships;
+        }
+
+        private static RoleMembership[] CreateServerRoleMemberships(string severRolesText)
+        {
+            String[] serverRoles = string.IsNullOrEmpty(severRolesText) ? new string[]{} : severRolesText.Split(DELIMITER);
+            RoleMembership[] serverRoleMemberships = serverRoles
+                .Select(serverRole => new RoleMembership(serverRole, null))
+                .ToArray();
+
+            return serverRoleMemberships;
+        }
+
+        private static RoleMembership[] CreateDatabaseRoleMemberships(string databasesText, string rolesText)
+        {
+            if (string.IsNullOrEmpty(databasesText))
+            {
+                throw new ArgumentNullException("databasesText");
+            }
+            
+            String[] databases = databasesText.Split(DELIMITER);
+            String[] roles = string.IsNullOrEmpty(rolesText) ? new string[databases.Length] : rolesText.Split(DELIMITER);
+
+            RoleMembership[] roleMemberships = databases
+              .SelectMany(
+                database => roles,
+                (database, role) => new RoleMembership(role, database))
+              .ToArray();
+
+            return roleMemberships;
+        }
+    }
+}
