@@ -125,7 +125,7 @@ namespace Security.Configuration
             }
 
             ServerRole serverRole = Server.Roles[serverRoleName];
-            serverRole.AddMember(Name);
+            serverRole.AddMember(FullyQualifiedName);
         }
 
         protected abstract Login Login { get; }
