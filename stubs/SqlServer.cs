@@ -118,7 +118,7 @@ namespace Microsoft.SqlServer.Management.Smo
             Parent = server;
             Name = name;
             Users = new SmoCollection<User>(server, userName => new User(this, userName), "user", name);
-            Roles = new SmoCollection<DatabaseRole>(server, roleName => new DatabaseRole(this, roleName), "role", name);
+            Roles = new SmoCollection<DatabaseRole>(server, roleName => new DatabaseRole(this, roleName, true), "role", name);
         }
 
         public Server Parent { get; private set; }
@@ -184,9 +184,17 @@ namespace Microsoft.SqlServer.Management.Smo
     {
         private readonly Database _database;
 
-        public DatabaseRole(Database database, string name)
+        private readonly bool _existing;
+
+        public DatabaseRole(Database database, string name) :
+            this(database, name, false)
+        {
+        }
+
+        internal DatabaseRole(Database database, string name, bool existing)
         {
             _database = database;
+            _existing = existing;
             Name = name;
         }
 
@@ -194,6 +202,11 @@ namespace Microsoft.SqlServer.Management.Smo
 
         public void AddMember(string memberName)
         {
+            if (!_existing)
+            {
+                throw new InvalidOperationException(String.Format("Role '{0}' is being created, not fetched from the server: it takes no members.", Name));
+            }
+
             _database.Parent.AddOnce("member", _database.Name, Name, memberName);
         }
     }

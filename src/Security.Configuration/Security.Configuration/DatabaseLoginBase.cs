@@ -113,7 +113,7 @@ namespace Security.Configuration
                 throw new InvalidOperationException(String.Format("Specified Role name does not exist: '{0}'.", roleName));
             }
 
-            DatabaseRole role = new DatabaseRole(database, roleName);
+            DatabaseRole role = database.Roles[roleName];
             role.AddMember(Name);
         }
 
