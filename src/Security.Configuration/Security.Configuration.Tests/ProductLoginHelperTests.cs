@@ -80,6 +80,18 @@ namespace Security.Configuration.Tests
                 .Concat(new[] { "servermember dbcreator " + login }), Added);
         }
 
+        [Fact]
+        public void WindowsLoginIsForTheConfiguredDomain()
+        {
+            WindowsLoginConfiguration configuration = new WindowsLoginConfiguration("hank", "secret",
+                new[] { new RoleMembership("db_datareader", "Sales"), new RoleMembership("dbcreator", null) }, "Users", "CORP", null);
+
+            ProductLoginFactory.Create(ConnectionString, configuration).Create();
+
+            Assert.Equal(new[] { @"login CORP\hank WindowsUser secret", @"user Sales hank CORP\hank", "member Sales db_datareader hank",
+                @"servermember dbcreator CORP\hank" }, Added);
+        }
+
         [Theory]
         [InlineData("Oracle", "Sales", "db_datareader", null, typeof(ArgumentException))]
         [InlineData("Sql", "", "db_datareader", null, typeof(ArgumentNullException))]

@@ -8,9 +8,13 @@ namespace Security.Configuration
     {
         private const string WINDOWS_LOGIN_FORMAT = @"{0}\{1}";
 
+        private readonly string _domain;
+
         public WindowsDatabaseLogin(string connectionString, ILoginConfiguration loginConfiguration) :
             base(connectionString, loginConfiguration)
         {
+            WindowsLoginConfiguration windowsLoginConfiguration = loginConfiguration as WindowsLoginConfiguration;
+            _domain = windowsLoginConfiguration == null ? Environment.MachineName : windowsLoginConfiguration.Domain;
         }    
          
         public override void Create()
@@ -43,7 +47,7 @@ namespace Security.Configuration
         {
             get
             {
-                return string.Format(WINDOWS_LOGIN_FORMAT, Environment.MachineName, Name);
+                return string.Format(WINDOWS_LOGIN_FORMAT, _domain, Name);
             }
         }
     }
