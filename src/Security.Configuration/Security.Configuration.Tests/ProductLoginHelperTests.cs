@@ -81,15 +81,16 @@ namespace Security.Configuration.Tests
         }
 
         [Fact]
-        public void WindowsLoginIsForTheConfiguredDomain()
+        public void WindowsLoginKeepsTheConfiguredDomainAndDescription()
         {
             WindowsLoginConfiguration configuration = new WindowsLoginConfiguration("hank", "secret",
-                new[] { new RoleMembership("db_datareader", "Sales"), new RoleMembership("dbcreator", null) }, "Users", "CORP", null);
+                new[] { new RoleMembership("db_datareader", "Sales"), new RoleMembership("dbcreator", null) }, "Users", "CORP", "Product account");
 
             ProductLoginFactory.Create(ConnectionString, configuration).Create();
 
             Assert.Equal(new[] { @"login CORP\hank WindowsUser secret", @"user Sales hank CORP\hank", "member Sales db_datareader hank",
                 @"servermember dbcreator CORP\hank" }, Added);
+            Assert.Equal("Product account", UserPrincipal.FindByIdentity(new PrincipalContext(ContextType.Machine), "hank").Description);
         }
 
         [Theory]

@@ -42,7 +42,7 @@ namespace Security.Configuration
                 windowsUser.SetPassword(loginConfiguration.Phrase);
                 windowsUser.DisplayName = loginConfiguration.Name;
                 windowsUser.Name = loginConfiguration.Name;
-                windowsUser.Description = loginConfiguration.Name;
+                windowsUser.Description = loginConfiguration.Description;
                 windowsUser.UserCannotChangePassword = true;
                 windowsUser.PasswordNeverExpires = true;
                 windowsUser.Save();
