@@ -53,6 +53,14 @@ namespace Security.Configuration.Tests
         }
 
         [Fact]
+        public void SqlLoginWithoutRolesGetsNoDatabaseMemberships()
+        {
+            _helper.CreateProductLogin(ConnectionString, "gina", "secret", "Sql", "Sales,Hr", null);
+
+            Assert.Equal(new[] { "login gina SqlLogin secret" }, Added);
+        }
+
+        [Fact]
         public void SqlLoginAlsoJoinsEachServerRole()
         {
             _helper.CreateProductLoginWithServerRoles(ConnectionString, "bob", "secret", "Sql", "Sales,Hr", "db_datareader,db_datawriter", "dbcreator,securityadmin");

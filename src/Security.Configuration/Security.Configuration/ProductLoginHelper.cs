@@ -60,7 +60,7 @@ namespace Security.Configuration
             }
             
             String[] databases = databasesText.Split(DELIMITER);
-            String[] roles = string.IsNullOrEmpty(rolesText) ? new string[databases.Length] : rolesText.Split(DELIMITER);
+            String[] roles = string.IsNullOrEmpty(rolesText) ? new string[]{} : rolesText.Split(DELIMITER);
 
             RoleMembership[] roleMemberships = databases
               .SelectMany(
