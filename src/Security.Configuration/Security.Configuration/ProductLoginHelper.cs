@@ -42,9 +42,9 @@ namespace Security.Configuration
             return roleMemberships;
         }
 
-        private static RoleMembership[] CreateServerRoleMemberships(string severRolesText)
+        private static RoleMembership[] CreateServerRoleMemberships(string serverRolesText)
         {
-            String[] serverRoles = string.IsNullOrEmpty(severRolesText) ? new string[]{} : severRolesText.Split(DELIMITER);
+            String[] serverRoles = string.IsNullOrEmpty(serverRolesText) ? new string[]{} : serverRolesText.Split(DELIMITER);
             RoleMembership[] serverRoleMemberships = serverRoles
                 .Select(serverRole => new RoleMembership(serverRole, null))
                 .ToArray();
