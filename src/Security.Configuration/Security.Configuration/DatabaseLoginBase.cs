@@ -68,7 +68,7 @@ namespace Security.Configuration
         {
             if (RoleMembership.Where(r => !string.IsNullOrEmpty(r.DatabaseName)).Any(role => !Server.Databases.Contains(role.DatabaseName)))
             {
-                throw new InvalidOperationException(String.Format("Database name specified within role(s) collection does not exist."));
+                throw new InvalidOperationException("Database name specified within role(s) collection does not exist.");
             }
 
             foreach (RoleMembership r in RoleMembership)
