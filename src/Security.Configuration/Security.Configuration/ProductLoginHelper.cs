@@ -38,18 +38,15 @@ namespace Security.Configuration
             RoleMembership[] databaseRoleMemberships = CreateDatabaseRoleMemberships(databasesText, rolesText);
             RoleMembership[] serverRoleMemberships = CreateServerRoleMemberships(serverRolesText);
 
-            RoleMembership[] roleMemberships = databaseRoleMemberships.Concat(serverRoleMemberships).ToArray();
-            return roleMemberships;
+            return databaseRoleMemberships.Concat(serverRoleMemberships).ToArray();
         }
 
         private static RoleMembership[] CreateServerRoleMemberships(string serverRolesText)
         {
             String[] serverRoles = string.IsNullOrEmpty(serverRolesText) ? new string[]{} : serverRolesText.Split(DELIMITER);
-            RoleMembership[] serverRoleMemberships = serverRoles
+            return serverRoles
                 .Select(serverRole => new RoleMembership(serverRole, null))
                 .ToArray();
-
-            return serverRoleMemberships;
         }
 
         private static RoleMembership[] CreateDatabaseRoleMemberships(string databasesText, string rolesText)
@@ -62,13 +59,11 @@ namespace Security.Configuration
             String[] databases = databasesText.Split(DELIMITER);
             String[] roles = string.IsNullOrEmpty(rolesText) ? new string[]{} : rolesText.Split(DELIMITER);
 
-            RoleMembership[] roleMemberships = databases
+            return databases
               .SelectMany(
                 database => roles,
                 (database, role) => new RoleMembership(role, database))
               .ToArray();
-
-            return roleMemberships;
         }
     }
 }
